@@ -16,9 +16,8 @@ public class SerilogClient
         // below fill them in.
         _configuration.GetSection("Project").Bind(elastic);
         elastic.Log_EsUri = !string.IsNullOrEmpty(elastic.Log_EsUri) ? elastic.Log_EsUri : "http://203.0.113.10:9200";
-        // GetExecutingAssembly names this logging library's assembly, not the calling service, so
-        // the AppName tag falls back to it.
-        elastic.Name = string.IsNullOrEmpty(elastic.Name) ? Assembly.GetExecutingAssembly().GetName().Name : elastic.Name;
+        // GetEntryAssembly names the service that logs, so the AppName tag falls back to it.
+        elastic.Name = string.IsNullOrEmpty(elastic.Name) ? Assembly.GetEntryAssembly().GetName().Name : elastic.Name;
         elastic.Log_EsUser = string.IsNullOrEmpty(elastic.Log_EsUser) ? "elastic" : elastic.Log_EsUser;
         elastic.Log_EsPwd = string.IsNullOrEmpty(elastic.Log_EsPwd) ? "<elasticsearch-password>" : elastic.Log_EsPwd;
 

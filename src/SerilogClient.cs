@@ -9,12 +9,12 @@ namespace BelteLin.Serilog;
 
 public class SerilogClient
 {
-    public static global::Serilog.ILogger CreatSerilog(IConfiguration _configuration)
+    public static global::Serilog.ILogger CreatSerilog(IConfiguration configuration)
     {
         var elastic = new SerilogConfig();
         // Keys missing from the "Project" section leave their properties null, and the fallbacks
         // below fill them in.
-        _configuration.GetSection("Project").Bind(elastic);
+        configuration.GetSection("Project").Bind(elastic);
         elastic.Log_EsUri = !string.IsNullOrEmpty(elastic.Log_EsUri) ? elastic.Log_EsUri : "http://203.0.113.10:9200";
         // GetEntryAssembly names the service that logs, so the AppName tag falls back to it.
         elastic.Name = string.IsNullOrEmpty(elastic.Name) ? Assembly.GetEntryAssembly().GetName().Name : elastic.Name;

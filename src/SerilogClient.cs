@@ -9,7 +9,7 @@ namespace BelteLin.Serilog;
 
 public class SerilogClient
 {
-    public static global::Serilog.ILogger CreatSerilog(IConfiguration configuration)
+    public static ILogger CreatSerilog(IConfiguration configuration)
     {
         var elastic = new SerilogConfig();
         // Keys missing from the "Project" section leave their properties null, and the fallbacks
